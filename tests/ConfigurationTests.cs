@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using NationalInstruments.Skyline.FileFetcherUtilities;
 using NationalInstruments.Skyline.MessageBus;
 using NationalInstruments.Skyline.SkylineMessageLibrary.ConfigurationMessages;
 using NationalInstruments.Skyline.SkylineUtilities;
@@ -18,15 +17,20 @@ namespace NationalInstruments.Skyline.FileFetcherUtilities.Tests
             FileFetcherShared.DeleteFolder(_output);
         }
 
-        internal static FileFetcherClient Configure(MessageService service, string outputPath, string subFolderLength = null)
+        internal static List<SectionKeyValues> Sections(string outputPath, string subFolderLength = null)
         {
-            var client = new FileFetcherClient(service, new TraceLogger(), new FileSystemBackingFolder(), 5000);
             var keyValues = new Dictionary<string, string> { ["OutputPath"] = outputPath };
             if (subFolderLength != null)
             {
                 keyValues["LocalFileCache.LocalFileCacheSubFolderLength"] = subFolderLength;
             }
-            Assert.Null(client.TrySetConfiguration(new List<SectionKeyValues> { new SectionKeyValues("FileFetcher", keyValues) }, "FileFetcher"));
+            return new List<SectionKeyValues> { new SectionKeyValues("FileFetcher", keyValues) };
+        }
+
+        internal static FileFetcherClient Configure(MessageService service, string outputPath, string subFolderLength = null)
+        {
+            var client = new FileFetcherClient(service, new TraceLogger(), new FileSystemBackingFolder(), 5000);
+            Assert.Null(client.TrySetConfiguration(Sections(outputPath, subFolderLength), "FileFetcher"));
             return client;
         }
 
