@@ -62,7 +62,8 @@ namespace NationalInstruments.Skyline.FileFetcherUtilities
                         if (0 != cnt) return cnt; // someone snuck in and added a ref. We're outta here
 
                         // Close the dictionary entry under a lock so that people know that it's closed
-                        _dictionary.Remove(_contained.Key);
+                        // Only this item's own entry: a unique item with the same key leaves the shared one.
+                        if (_dictionary.TryGetValue(_contained.Key, out var entry) && entry == this) _dictionary.Remove(_contained.Key);
                     }
 
                     // Dispose runs outside the lock so slow cleanup does not block other lookups;
