@@ -33,6 +33,11 @@ namespace NationalInstruments.Skyline.FileFetcherUtilities
             /// handed out.
             /// </summary>
             private long _refCount = 1; // start with a refcount of 1 because that's why its created.
+            /// <summary>
+            /// Set under the lock by the releaser that disposes, so a revived item that drops to
+            /// zero again is disposed only once.
+            /// </summary>
+            private bool _disposed;
             public RefCountedDisposable(TContained contained)
             {
                 _contained = contained;
@@ -59,7 +64,8 @@ namespace NationalInstruments.Skyline.FileFetcherUtilities
                         cnt = Interlocked.Read(ref _refCount);
                         // A lookup under the lock revived the entry after our decrement, so it
                         // must stay in the dictionary and stay undisposed.
-                        if (0 != cnt) return cnt; // someone snuck in and added a ref. We're outta here
+                        if (0 != cnt || _disposed) return cnt; // someone snuck in and added a ref, or already disposed. We're outta here
+                        _disposed = true;
 
                         // Close the dictionary entry under a lock so that people know that it's closed
                         // Only this item's own entry: a unique item with the same key leaves the shared one.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Xunit;
 
 namespace NationalInstruments.Skyline.FileFetcherUtilities.Tests
@@ -58,6 +59,29 @@ namespace NationalInstruments.Skyline.FileFetcherUtilities.Tests
             Assert.Same(shared, again);
             again.Release();
             shared.Release();
+        }
+
+        [Fact]
+        public void ItemRevivedAndReleasedWhileTheLastReleaseWaitsForTheLockIsDisposedOnce()
+        {
+            var shared = Get("revived");
+            Thread releaser = null;
+            // The constructor runs under the dictionary's lock, so the releaser drops the count to
+            // zero and then waits for the lock while this thread revives and releases the item.
+            DictionaryOfRefCountedDisposableItems<Item>.GetOrCreateItem("holder", true, () =>
+            {
+                releaser = new Thread(() => shared.Release());
+                releaser.Start();
+                while ((releaser.ThreadState & ThreadState.WaitSleepJoin) == 0)
+                {
+                    Thread.Sleep(1);
+                }
+                DictionaryOfRefCountedDisposableItems<Item>.GetOrCreateItem("revived", false, null).Release();
+                return new Item("holder");
+            }).Release();
+            releaser.Join();
+
+            Assert.Equal(1, shared.Item.DisposeCount);
         }
 
         [Fact]
