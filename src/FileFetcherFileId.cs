@@ -15,8 +15,7 @@ namespace NationalInstruments.Skyline.FileFetcherUtilities
         {
             // The setters are private, so this factory is the only way to build one; neither value
             // is checked for null.
-            var fileIdentifier = new FileFetcherFileId{ApiKey = apiKey, FileId = fileId};
-            return fileIdentifier;
+            return new FileFetcherFileId{ApiKey = apiKey, FileId = fileId};
         }
 
         /// <summary>

@@ -53,10 +53,9 @@ namespace NationalInstruments.Skyline.FileFetcherUtilities
         public string GetTempFolderInstanceInCachePath()
         {
             var guid = Guid.NewGuid().ToString();
-            var tmp = ".temp";
             // The ".temp" suffix keeps temp folders apart from cache entries, which never end this
             // way unless the extension is ".temp".
-            var folderName = SplitPath(guid) + tmp; // adding Guid splits the file name. This is OK. The splits file names by design are suffixed but YOLO
+            var folderName = SplitPath(guid) + ".temp"; // adding Guid splits the file name. This is OK. The splits file names by design are suffixed but YOLO
             return Path.Combine(CachePath, folderName);
         }
 
